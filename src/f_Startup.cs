@@ -10,7 +10,7 @@ namespace RaldaTec
 {
     public partial class f_Startup : Form
     {
-        const string TuskonyEXEURL = "https://updates.example/latest/Tuskony.exe";
+        static readonly string TuskonyEXEURL = Environment.GetEnvironmentVariable("TuskonyEXEURL") ?? "https://updates.example/latest/Tuskony.exe";
         public f_Startup()
         {
             InitializeComponent();
