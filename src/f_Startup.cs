@@ -32,17 +32,27 @@ namespace RaldaTec
             // Download Tuskony.exe
             Console.WriteLine($"Downloading Tuskony.exe from '{TuskonyEXEURL}'");
             WebClient wc = new WebClient();
-            wc.DownloadFile(TuskonyEXEURL, "Tuskony_tmp.exe");
-            Console.WriteLine("Downlaoded.");
-            // Delete old Tuskony.exe
-            if (File.Exists("Tuskony.exe"))
+            try
             {
-                Console.WriteLine("Deleting old Tuskony.exe");
-                File.Delete("Tuskony.exe");
+                wc.DownloadFile(TuskonyEXEURL, "Tuskony_tmp.exe");
+                Console.WriteLine("Downlaoded.");
+                // Delete old Tuskony.exe
+                if (File.Exists("Tuskony.exe"))
+                {
+                    Console.WriteLine("Deleting old Tuskony.exe");
+                    File.Delete("Tuskony.exe");
+                }
+                // Rename Tuskony_tmp.exe to Tuskony.exe
+                Console.WriteLine("Renaming temporary file");
+                File.Move("Tuskony_tmp.exe", "Tuskony.exe");
             }
-            // Rename Tuskony_tmp.exe to Tuskony.exe
-            Console.WriteLine("Renaming temporary file");
-            File.Move("Tuskony_tmp.exe", "Tuskony.exe");
+            catch (Exception ex)
+            {
+                Console.WriteLine($"Update failed: {ex.Message}");
+                MessageBox.Show($"Tuskony could not be updated: {ex.Message}", "Update failed", MessageBoxButtons.OK, MessageBoxIcon.Hand);
+                Application.Exit();
+                return;
+            }
             // Launch Tuskony.exe
             Console.WriteLine("Loading Tuskony.exe");
             Process.Start("Tuskony.exe");

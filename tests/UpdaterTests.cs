@@ -39,7 +39,11 @@ namespace RaldaTec.Tests
             };
             start.Environment["TuskonyEXEURL"] = $"http://127.0.0.1:{port}/Tuskony.exe";
             using var updater = Process.Start(start);
-            var output = updater.StandardOutput.ReadToEnd();
+            // A failed update waits on its message box, so reading stops at its line.
+            var output = "";
+            for (string line; !output.Contains("Update failed") && (line = updater.StandardOutput.ReadLine()) != null;)
+                output += line + "\n";
+            updater.Kill();
             updater.WaitForExit();
             listener.Stop();
             return (output, dir);
@@ -61,6 +65,7 @@ namespace RaldaTec.Tests
             var (output, dir) = RunUpdater(404, new byte[0]);
             Assert.Equal(OldTuskony, File.ReadAllBytes(Path.Combine(dir, "Tuskony.exe")));
             Assert.DoesNotContain("Loading Tuskony.exe", output);
+            Assert.Contains("Update failed: The remote server returned an error: (404)", output);
         }
     }
 }
